@@ -5,7 +5,6 @@ using System.Resources;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Xaml;
-using eFaturaWPF.Properties;
 using HtmlAgilityPack;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;

@@ -9,7 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.IO.Compression;
 using System.Threading.Tasks;
 using HtmlAgilityPack;
-using PelveTec.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
