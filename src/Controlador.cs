@@ -72,14 +72,15 @@ namespace eFaturaWPF
                 //Obtem Cabeçalho Fatura
                 try
                 {
-                    // A header failure is reported but does not stop the run. The later steps
-                    // still execute with whatever header data was collected.
+                    // A header failure is reported and stops the run, before any file is written
+                    // with missing header data.
                     eFatura.FaturaHeaderColect(AT, APostUserContent);
                 }
                 catch (Exception e)
                 {
                     eFatura.GeraErro(e, "Erro FaturaHeaderColect");
                     Library.MessageBoxWithOkMessageAndClose("Erro FaturaHeaderColect!!", e.Message + "\n" + e.InnerException?.Message);
+                    return;
                 }
 
                 //Obtem Linhas da Fatura

@@ -79,7 +79,7 @@ namespace eFaturaWPF
             HttpResponseMessage postResponse = client.PostAsync("https://irs.portaldasfinancas.gov.pt/recibos/portal/consultar", content).Result;
 
             // api recibos verdes
-            string apiurl = string.Format("https://irs.portaldasfinancas.gov.pt/recibos/api/obtemDocumentosV2?modoConsulta=Adquirente&nifAdquirente={0}&isAutoSearchOn=on&dataEmissaoInicio={1}&dataEmissaoFim={2}&tipoPesquisa=1", NifUser, DataIni, DataFim);
+            string apiurl = string.Format("https://irs.portaldasfinancas.gov.pt/recibos/api/obtemDocumentosV2?modoConsulta=Adquirente&nifAdquirente={0}&isAutoSearchOn=on&dataEmissaoInicio={1}&dataEmissaoFim={2}&tipoPesquisa=1", NifUser.Substring(0, 9), DataIni, DataFim);
             Task<string> rverdes = client.GetStringAsync(apiurl);
             try
             {
@@ -162,10 +162,10 @@ namespace eFaturaWPF
             catch (Exception)
             {
                 // Any exception from the request, the JSON parse or the per-item mapping ends up
-                // here, so a login failure, a bad response or one malformed receipt is all
-                // reported as an empty period, and receipts already added to AVerde before the
-                // failure stay in the list.
-                Status = "Não foram emitidos Recibos Verdes no período indicado.";               
+                // here and is passed on, so the run stops with the error instead of exporting an
+                // empty or partial list of receipts.
+                Status = "Erro na pesquisa de Recibos Verdes.";
+                throw;
             }
         }
     }
