@@ -2,13 +2,15 @@
 # Starts the stand-in for the tax portal (Program.cs, data in portal.json) and points this
 # machine at it: a self-signed certificate for the portal's three names, trusted for Mono, the
 # names in /etc/hosts for 127.0.0.1, and the stand-in (re)started in the background on port 443.
+# Each certificate gets its own subject (OU), so that one left in Mono's store by an earlier clone
+# is never taken for it.
 set -euo pipefail
 cd "$(dirname "$0")"
 nomes="www.acesso.gov.pt faturas.portaldasfinancas.gov.pt irs.portaldasfinancas.gov.pt"
 
 if [ ! -f certs/portal.crt ]; then
   mkdir -p certs
-  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=www.acesso.gov.pt" \
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=www.acesso.gov.pt/OU=$(date +%s%N)" \
     -addext "subjectAltName=DNS:${nomes// /,DNS:}" -keyout certs/portal.key -out certs/portal.crt 2>/dev/null
 fi
 if command -v cert-sync >/dev/null; then cert-sync --user certs/portal.crt >/dev/null; fi
