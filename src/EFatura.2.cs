@@ -1,11 +1,5 @@
-using HtmlAgilityPack;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using System.Collections.Concurrent;
-using System.Net.Http;
-using System.Windows;
-using System.Windows.Controls;
 
 namespace eFaturaWPF
 {

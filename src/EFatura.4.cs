@@ -1,15 +1,6 @@
-using System;
 using System.IO;
 using System.Text;
-using System.Windows;
-using System.Windows.Forms;
-
-using System.Net.Http;
-using System.Net.Http.Headers;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-
-using HtmlAgilityPack;
 
 namespace eFaturaWPF
 {

@@ -1,11 +1,4 @@
-using System;
-using System.Net.Http;
 using System.Linq;
-using System.Collections.Concurrent;
-using System.Security.AccessControl;
-using Newtonsoft.Json;
-using Microsoft.CSharp;
-using HtmlAgilityPack;
 using Newtonsoft.Json.Linq;
     
 namespace eFaturaWPF

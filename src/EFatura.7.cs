@@ -1,20 +1,4 @@
 using System.Collections.Concurrent;
-using System.Net;
-using System.Net.Http.Headers;
-using System.Resources;
-using System.Security.Cryptography;
-using System.Windows;
-using System.Xaml;
-using HtmlAgilityPack;
-using Microsoft.CSharp.RuntimeBinder;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
-using static System.DateTime;
-using Binder = Microsoft.CSharp.RuntimeBinder.Binder;
-using Cookie = System.Net.Cookie;
-using File = System.IO.File;
-using HttpUtility = System.Web.HttpUtility;
-using Path = System.IO.Path;
 
 namespace eFaturaWPF
 {

@@ -4,12 +4,8 @@ using System.Text;
 using System.Net;
 using System.Net.Http;
 using System.Web;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
-using System.IO.Compression;
 using System.Threading.Tasks;
 using HtmlAgilityPack;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace eFaturaWPF
