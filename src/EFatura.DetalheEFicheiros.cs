@@ -48,10 +48,10 @@ namespace eFaturaWPF
 
             Match match = Regex.Matches(outerHtml, pattern)[0];
 
-            dynamic t = JArray.Parse(match.Groups[1].Value);
+            JArray t = JArray.Parse(match.Groups[1].Value);
             try
             {
-                foreach (JToken item in (JArray)t)
+                foreach (JToken item in t)
                 {
                     int sinal = 1;
                     // Lines typed "IVA", "NS" or with no type are treated as VAT. Only "IS" lines

@@ -29,9 +29,6 @@ namespace eFaturaWPF
             var client = new HttpClient(handler);
             Task<string> loginPage = client.GetStringAsync("https://www.acesso.gov.pt/v2/loginForm?partID=SIRE&path=/recibos/portal/exportConsulta");
             
-            // parse
-            HtmlDocument documentD = new HtmlDocument();
-            documentD.LoadHtml(loginPage.Result);
             // The CSRF token from the login form must be sent back with the credentials, and it
             // belongs to the session cookie set by this same GET, so the two requests must share
             // this client and cookie container.
@@ -45,7 +42,6 @@ namespace eFaturaWPF
             Task<string> sr = resp.Result.Content.ReadAsStringAsync();
             HtmlDocument p = new HtmlDocument { OptionEmptyCollection = true, OptionAutoCloseOnEnd=true, OptionWriteEmptyNodes = true };
             p.LoadHtml(sr.Result);
-            string pc = p.ParsedText;
 
             // query html api
             string ssoId = p.DocumentNode.SelectSingleNode("//input[@name='ssoID']/@value").GetAttributeValue("value", "");

@@ -76,8 +76,7 @@ namespace eFaturaWPF
             if (!string.IsNullOrEmpty(responseString))
             {
 
-                string msgOut = GeraErroPass(responseString);
-                errorMessage = msgOut;
+                errorMessage = GeraErroPass(responseString);
             }
             return doc;
         }
@@ -101,13 +100,8 @@ namespace eFaturaWPF
             // Pesquisa inicio de sessao de AT
             var getResult = hc.GetStringAsync("https://www.acesso.gov.pt/jsp/loginRedirectForm.jsp?path=painelAdquirente.action&partID=EFPF");
 
-
-            // carrega o resultado da consulta
-            HtmlDocument loadpage = new HtmlDocument();
             // Reading .Result blocks the calling thread until the request completes; on a thread
             // with a synchronization context that the awaited task needs, this can deadlock.
-            loadpage.LoadHtml(getResult.Result);
-
             // Extrai o valor do token para poder submeter o formulario
             string fieldCsrf = Library.ExtractValueFromModel(getResult.Result, "_csrf.token");
 
