@@ -30,13 +30,13 @@ namespace eFaturaWPF
             string url = string.Format("https://faturas.portaldasfinancas.gov.pt/detalheDocumentoAdquirente.action?idDocumento={0}&dataEmissaoDocumento={1}", fat.idDocumento.Trim(), fat.dataEmissaoDocumento.Trim().Replace("/", "-"));
 
             // Blocks on .Result, so a failed request surfaces as an AggregateException.
-            Task<string> temp = hc.GetStringAsync(url);
+            Task<string> pagina = hc.GetStringAsync(url);
 
             HtmlDocument htmldoc = new HtmlDocument();
-            htmldoc.LoadHtml(temp.Result);
+            htmldoc.LoadHtml(pagina.Result);
             // First() throws if no script defines dadosLinhasDocumento, and that throw happens
             // outside the try below.
-            var outerHtml = htmldoc.DocumentNode
+            var script = htmldoc.DocumentNode
                   .Descendants()
                   .Where((n) => n.Name == "script" && n.InnerText.Contains("dadosLinhasDocumento"))
                   .First()
@@ -46,12 +46,12 @@ namespace eFaturaWPF
             // itself be a JSON array for JArray.Parse to succeed.
             string pattern = "dadosLinhasDocumento = \\{?(.*)}?\\;";
 
-            Match match = Regex.Matches(outerHtml, pattern)[0];
+            Match match = Regex.Matches(script, pattern)[0];
 
-            JArray t = JArray.Parse(match.Groups[1].Value);
+            JArray linhas = JArray.Parse(match.Groups[1].Value);
             try
             {
-                foreach (JToken item in t)
+                foreach (JToken item in linhas)
                 {
                     int sinal = 1;
                     // Lines typed "IVA", "NS" or with no type are treated as VAT. Only "IS" lines
@@ -100,9 +100,9 @@ namespace eFaturaWPF
         {
 
             // Records are written in order of issue date.
-            var LinS = Registos.OrderBy(cc => cc.dataEmissaoDocumento);
+            var ordenados = Registos.OrderBy(cc => cc.dataEmissaoDocumento);
 
-            Library.CreateCSV(LinS, NifUser.Substring(0, 9) + "-" + DataIni.Replace("-", "") + "-" + DataFim.Replace("-", "") + ".csv");
+            Library.CreateCSV(ordenados, NifUser.Substring(0, 9) + "-" + DataIni.Replace("-", "") + "-" + DataFim.Replace("-", "") + ".csv");
 
 
             // Overwrites the summary file each run.

@@ -5,9 +5,9 @@ namespace eFaturaWPF
 {
     partial class EFatura : NotificationProcess
     {
-        public void TrataLinhaIS(Fatura fat, JToken td_iva, int sinal)
+        public void TrataLinhaIS(Fatura fat, JToken td_is, int sinal)
         {
-            dynamic linha = td_iva;
+            dynamic linha = td_is;
             dynamic taxa = linha.taxaIva;
             string baseIva = linha.valorBaseTributavel;
             string valorIva = linha.valorIva;
@@ -36,7 +36,7 @@ namespace eFaturaWPF
             foreach (Fatura fat in Faturas)
             {
                 // One export record is built per invoice, before any receipt data is merged in.
-                var querer = new PMR()
+                var registo = new PMR()
                 {
                     idDocumento = fat.idDocumento,
                     nifEmitente = fat.nifEmitente,
@@ -82,7 +82,7 @@ namespace eFaturaWPF
                     irsValor = "0",
                     irsAverde = ""
                 };
-                EFatura.Registos.Add(querer);
+                EFatura.Registos.Add(registo);
             }
                 
 

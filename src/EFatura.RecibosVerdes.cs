@@ -94,7 +94,7 @@ namespace eFaturaWPF
                         // Each property is copied from the JSON item by name through dynamic, so a
                         // field that is missing or has an incompatible type throws a conversion
                         // error and ends the loop.
-                        AVerdes t = new AVerdes
+                        AVerdes recibo = new AVerdes
                         {
                             numeroUnico = item.numeroUnico,
                             numDocumento = item.numDocumento,
@@ -142,7 +142,7 @@ namespace eFaturaWPF
 
                         // Receipts are appended without clearing AVerde first, so calling this
                         // method again adds the same receipts a second time.
-                        AVerde.Add(t);
+                        AVerde.Add(recibo);
                     }
 
                 }

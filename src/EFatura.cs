@@ -229,11 +229,11 @@ namespace eFaturaWPF
             }
         }
 
-        public void CriaLista(dynamic stuff)
+        public void CriaLista(dynamic jsonResult)
         {
             // Throws if the response has no linhas array; a null linhas produces a null list, and
             // the foreach then fails.
-            JArray linhas = (JArray)stuff.linhas;
+            JArray linhas = (JArray)jsonResult.linhas;
             foreach (JToken i in linhas)
             {
                 CriaFatura(i, Faturas);
